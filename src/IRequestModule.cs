@@ -35,6 +35,13 @@ namespace NetServer
 	}
 
 	/// <summary>
+	/// 长数据请求模块接口
+	/// </summary>
+	internal interface ILongDataRequestModule : IRequestModule
+	{
+	}
+
+	/// <summary>
 	/// 单个文件请求
 	/// </summary>
 	internal interface ISingleFileRequestModule : IRequestModule

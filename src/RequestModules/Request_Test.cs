@@ -27,19 +27,12 @@ namespace NetServer.RequestModules
 		public Dictionary<string, string> Parameter { get; set; }
 		#endregion
 
-		/// <summary>
-		/// The response is passed to GetResult through this field. The same instance is shared from
-		/// the module table, so overlapping calls overwrite each other's response.
-		/// </summary>
-		private ServerResponse serverResponse;
-
 		public async Task<ServerResponse> GetResponseAsync(ServerResponse response)
 		{
-			serverResponse = response;
-			return await Task.Run<ServerResponse>(new Func<ServerResponse>(GetResult));
+			return await Task.Run<ServerResponse>(new Func<ServerResponse>(() => GetResult(response)));
 		}
 
-		private ServerResponse GetResult()
+		private ServerResponse GetResult(ServerResponse serverResponse)
 		{
             // Both branches return the response passed in. A successful response keeps its flag,
             // and any other response stays marked as failed.

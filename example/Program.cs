@@ -1,0 +1,47 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using NetServer;
+
+namespace Example
+{
+	/// <summary>
+	/// 示例：参数依次为服务器地址、name=value 字段、文件路径
+	/// </summary>
+	internal static class Program
+	{
+		private static async Task Main(string[] args)
+		{
+			Dictionary<string, string> dicField = new Dictionary<string, string>();
+			List<string> lstFile = new List<string>();
+			for (int i = 1; i < args.Length; i++)
+			{
+				int nIndex = args[i].IndexOf('=');
+				if (nIndex > 0)
+				{
+					dicField[args[i].Substring(0, nIndex)] = args[i].Substring(nIndex + 1);
+				}
+				else
+				{
+					lstFile.Add(args[i]);
+				}
+			}
+
+			ServerBusiness.SetServer(args[0]);
+
+			Print("Test", await ServerBusiness.Test());
+		}
+
+		/// <summary>
+		/// 打印一个请求的响应
+		/// </summary>
+		private static void Print(string strName, ServerResponse response)
+		{
+			Console.WriteLine("== " + strName);
+			Console.WriteLine("IsSuccessed: " + response.IsSuccessed);
+			Console.WriteLine("Error: " + response.Error);
+			Console.WriteLine("RequestURL: " + response.RequestURL);
+			Console.WriteLine("Content: " + response.Content);
+		}
+	}
+}
