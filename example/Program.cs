@@ -30,6 +30,7 @@ namespace Example
 			ServerBusiness.SetServer(args[0]);
 
 			Print("Test", await ServerBusiness.Test());
+			Print("Type1", await ServerBusiness.Type1(dicField));
 		}
 
 		/// <summary>

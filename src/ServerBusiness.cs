@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Threading.Tasks;
 
 namespace NetServer
@@ -29,6 +30,25 @@ namespace NetServer
 			if (module != null)
 			{
 				return await ServerControl.DataRequest(module);
+			}
+			else
+			{
+				return new ServerResponse { Error = "未找到请求" };
+			}
+		}
+
+		/// <summary>
+		/// 类型1的请求（长数据请求）。字段作为multipart正文的各个部分上传
+		/// </summary>
+		/// <param name="dicPara">字段集合</param>
+		public static async Task<ServerResponse> Type1(Dictionary<string, string> dicPara)
+		{
+			// 获得功能模块
+			ILongDataRequestModule module = ModuleReflector.GetRequestModule<ILongDataRequestModule>(WebResquestType.Type1);
+			if (module != null)
+			{
+				module.Parameter = dicPara;
+				return await ServerControl.LongDataRequest(module);
 			}
 			else
 			{

@@ -20,7 +20,7 @@ namespace NetServer.Tests
 		/// <summary>
 		/// 服务器收到的请求
 		/// </summary>
-		private record Seen(string Method, string RawUrl, string ContentType, string Body);
+		private record Seen(string Address, string Method, string RawUrl, string ContentType, string Body);
 
 		/// <summary>
 		/// 在127.0.0.1的空闲端口上启动服务器，把库指向它，发出请求；服务器记下收到的请求并以给定的状态和内容回答
@@ -31,9 +31,10 @@ namespace NetServer.Tests
 			probe.Start();
 			int nPort = ((IPEndPoint)probe.LocalEndpoint).Port;
 			probe.Stop();
+			string strAddress = "http://127.0.0.1:" + nPort;
 
 			using HttpListener listener = new HttpListener();
-			listener.Prefixes.Add("http://127.0.0.1:" + nPort + "/");
+			listener.Prefixes.Add(strAddress + "/");
 			listener.Start();
 			Task<Seen> server = Task.Run(async () =>
 			{
@@ -43,12 +44,28 @@ namespace NetServer.Tests
 				byte[] btAnswer = Encoding.UTF8.GetBytes(strAnswer);
 				context.Response.OutputStream.Write(btAnswer, 0, btAnswer.Length);
 				context.Response.Close();
-				return new Seen(context.Request.HttpMethod, context.Request.RawUrl, context.Request.ContentType, strBody);
+				return new Seen(strAddress, context.Request.HttpMethod, context.Request.RawUrl, context.Request.ContentType, strBody);
 			});
 
-			ServerBusiness.SetServer("http://127.0.0.1:" + nPort);
+			ServerBusiness.SetServer(strAddress);
 			ServerResponse response = await request();
 			return (response, await server);
+		}
+
+		/// <summary>
+		/// 按Content-Type中的分界符拆分multipart正文，返回各部分的（头部，内容）；分界符必须以结束符关闭正文
+		/// </summary>
+		private static List<(string Header, string Content)> Parts(Seen seen)
+		{
+			Assert.StartsWith("multipart/form-data; boundary=", seen.ContentType);
+			string strBoundary = seen.ContentType.Substring("multipart/form-data; boundary=".Length);
+			string[] arrSegment = ("\r\n" + seen.Body).Split("\r\n--" + strBoundary);
+			Assert.Equal("--\r\n", arrSegment[arrSegment.Length - 1]);
+			return arrSegment.Skip(1).SkipLast(1).Select(p =>
+			{
+				int nIndex = p.IndexOf("\r\n\r\n");
+				return (p.Substring(0, nIndex), p.Substring(nIndex + 4));
+			}).ToList();
 		}
 		#endregion
 
@@ -70,6 +87,23 @@ namespace NetServer.Tests
 			Assert.Equal("服务器地址无效，请重新输入", response.Error);
 
 			await Assert.ThrowsAsync<WebException>(() => Exchange(ServerBusiness.Test, "broken", 500));
+		}
+
+		[Fact]
+		public async Task Type1_SendsEachFieldAsAMultipartPart()
+		{
+			var (response, seen) = await Exchange(() => ServerBusiness.Type1(new Dictionary<string, string> { { "user", "Li" }, { "id", "7" } }), "ok");
+
+			Assert.Equal("POST /type1/", seen.Method + " " + seen.RawUrl);
+			var parts = Parts(seen);
+			Assert.Equal(2, parts.Count);
+			Assert.Contains("name=\"user\"", parts[0].Header);
+			Assert.Equal("Li", parts[0].Content);
+			Assert.Contains("name=\"id\"", parts[1].Header);
+			Assert.Equal("7", parts[1].Content);
+			Assert.True(response.IsSuccessed);
+			Assert.Equal("ok", response.Content);
+			Assert.Equal(seen.Address + "/type1/", response.RequestURL);
 		}
 	}
 }
