@@ -31,6 +31,21 @@ namespace Example
 
 			Print("Test", await ServerBusiness.Test());
 			Print("Type1", await ServerBusiness.Type1(dicField));
+
+			// SingleFile 从参数集合中取走文件路径，所以传入副本
+			Dictionary<string, string> dicSingle = new Dictionary<string, string>(dicField);
+			if (lstFile.Count > 0)
+			{
+				dicSingle["file"] = lstFile[0];
+			}
+			Print("SingleFile", await ServerBusiness.SingleFile("file", dicSingle));
+
+			Dictionary<string, string> dicFile = new Dictionary<string, string>();
+			for (int i = 0; i < lstFile.Count; i++)
+			{
+				dicFile["file" + (i + 1)] = lstFile[i];
+			}
+			Print("MultipleFiles", await ServerBusiness.MultipleFiles(dicField, dicFile));
 		}
 
 		/// <summary>

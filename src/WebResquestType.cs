@@ -14,5 +14,15 @@ namespace NetServer
 		/// 类型1的请求
 		/// </summary>
 		Type1,
+
+		/// <summary>
+		/// 单个文件请求
+		/// </summary>
+		SingleFile,
+
+		/// <summary>
+		/// 多个文件数据请求
+		/// </summary>
+		MultipleFiles,
 	}
 }

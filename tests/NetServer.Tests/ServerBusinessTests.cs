@@ -105,5 +105,66 @@ namespace NetServer.Tests
 			Assert.Equal("ok", response.Content);
 			Assert.Equal(seen.Address + "/type1/", response.RequestURL);
 		}
+
+		[Fact]
+		public async Task SingleFile_SendsTheParametersInTheAddressAndTheFileAsOnePart()
+		{
+			string strPath = Path.GetTempFileName();
+			File.WriteAllText(strPath, "file bytes");
+			try
+			{
+				var dicPara = new Dictionary<string, string> { { "file", strPath }, { "a", "1" }, { "b", "2" } };
+				var (response, seen) = await Exchange(() => ServerBusiness.SingleFile("file", dicPara), "ok");
+
+				Assert.Equal("POST /singlefile/a=1&b=2", seen.Method + " " + seen.RawUrl);
+				var part = Assert.Single(Parts(seen));
+				Assert.Contains("name=\"file\"; filename=\"" + Path.GetFileName(strPath) + "\"", part.Header);
+				Assert.Equal("file bytes", part.Content);
+				Assert.DoesNotContain(Path.GetTempPath(), seen.Body);
+				Assert.True(response.IsSuccessed);
+				Assert.Equal("ok", response.Content);
+			}
+			finally
+			{
+				File.Delete(strPath);
+			}
+
+			// 没有文件路径：不发送正文，仍返回响应
+			var (noFile, seenNoFile) = await Exchange(() => ServerBusiness.SingleFile("file", new Dictionary<string, string> { { "a", "1" } }), "ok");
+			Assert.Equal("/singlefile/a=1", seenNoFile.RawUrl);
+			Assert.Equal("", seenNoFile.Body);
+			Assert.True(noFile.IsSuccessed);
+			Assert.Equal("ok", noFile.Content);
+		}
+
+		[Fact]
+		public async Task MultipleFiles_SendsFieldsAndFilesAsPartsAndSkipsEmptyPaths()
+		{
+			string strFirst = Path.GetTempFileName(), strSecond = Path.GetTempFileName();
+			File.WriteAllText(strFirst, "first");
+			File.WriteAllText(strSecond, "second");
+			try
+			{
+				var dicFile = new Dictionary<string, string> { { "file1", strFirst }, { "empty", "" }, { "file2", strSecond } };
+				var (response, seen) = await Exchange(() => ServerBusiness.MultipleFiles(new Dictionary<string, string> { { "user", "Li" } }, dicFile), "ok");
+
+				Assert.Equal("POST /multiplefiles/", seen.Method + " " + seen.RawUrl);
+				var parts = Parts(seen);
+				Assert.Equal(3, parts.Count);
+				Assert.Contains("name=\"user\"", parts[0].Header);
+				Assert.Equal("Li", parts[0].Content);
+				Assert.Contains("name=\"file1\"", parts[1].Header);
+				Assert.Equal("first", parts[1].Content);
+				Assert.Contains("name=\"file2\"", parts[2].Header);
+				Assert.Equal("second", parts[2].Content);
+				Assert.True(response.IsSuccessed);
+				Assert.Equal("ok", response.Content);
+			}
+			finally
+			{
+				File.Delete(strFirst);
+				File.Delete(strSecond);
+			}
+		}
 	}
 }
