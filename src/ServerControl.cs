@@ -326,16 +326,15 @@ namespace NetServer
 			StringBuilder sb = new StringBuilder();
 			foreach (KeyValuePair<string, string> pair in dicPara)
 			{
-				// Pairs are joined in dictionary order. Keys and values are not escaped, and no
-				// separator is placed before the first pair.
+				// Pairs are joined in dictionary order, with keys and values URL-encoded.
 				sb.Append("&");
-				sb.Append(pair.Key);
+				sb.Append(WebUtility.UrlEncode(pair.Key));
 				sb.Append("=");
-				sb.Append(pair.Value);
+				sb.Append(WebUtility.UrlEncode(pair.Value));
 			}
-			// Substring(1) drops the leading "&". For example, {a=1, b=2} builds "&a=1&b=2" and
-			// returns "a=1&b=2".
-			return sb.ToString().Substring(1);
+			// The query separator "?" takes the place of the leading "&". For example, {a=1, b=2}
+			// builds "&a=1&b=2" and returns "?a=1&b=2".
+			return "?" + sb.ToString().Substring(1);
 		}
 
 		/// <summary>
@@ -391,7 +390,7 @@ namespace NetServer
 		{
 			try
 			{
-				FileStream fs = new FileStream(strFilePath, FileMode.Open, FileAccess.Read);
+				using FileStream fs = new FileStream(strFilePath, FileMode.Open, FileAccess.Read);
 
 				// 循环读取全部文件
 				byte[] byteBuffer = new byte[Math.Min(4096, (int)fs.Length)];
@@ -405,6 +404,8 @@ namespace NetServer
 			}
 			catch (Exception ex)
 			{
+				// 上传失败时关闭请求流，不再占用连接资源
+				requestStream.Close();
 				throw ex;
 			}
 		}

@@ -113,16 +113,18 @@ namespace NetServer.Tests
 			File.WriteAllText(strPath, "file bytes");
 			try
 			{
-				var dicPara = new Dictionary<string, string> { { "file", strPath }, { "a", "1" }, { "b", "2" } };
+				var dicPara = new Dictionary<string, string> { { "file", strPath }, { "a", "1" }, { "b", "Li & Wang" } };
 				var (response, seen) = await Exchange(() => ServerBusiness.SingleFile("file", dicPara), "ok");
 
-				Assert.Equal("POST /singlefile/a=1&b=2", seen.Method + " " + seen.RawUrl);
+				Assert.Equal("POST /singlefile/?a=1&b=Li+%26+Wang", seen.Method + " " + seen.RawUrl);
 				var part = Assert.Single(Parts(seen));
 				Assert.Contains("name=\"file\"; filename=\"" + Path.GetFileName(strPath) + "\"", part.Header);
 				Assert.Equal("file bytes", part.Content);
 				Assert.DoesNotContain(Path.GetTempPath(), seen.Body);
 				Assert.True(response.IsSuccessed);
 				Assert.Equal("ok", response.Content);
+				// 上传后文件已关闭，可以独占打开
+				new FileStream(strPath, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
 			}
 			finally
 			{
@@ -131,7 +133,7 @@ namespace NetServer.Tests
 
 			// 没有文件路径：不发送正文，仍返回响应
 			var (noFile, seenNoFile) = await Exchange(() => ServerBusiness.SingleFile("file", new Dictionary<string, string> { { "a", "1" } }), "ok");
-			Assert.Equal("/singlefile/a=1", seenNoFile.RawUrl);
+			Assert.Equal("/singlefile/?a=1", seenNoFile.RawUrl);
 			Assert.Equal("", seenNoFile.Body);
 			Assert.True(noFile.IsSuccessed);
 			Assert.Equal("ok", noFile.Content);
