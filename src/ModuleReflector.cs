@@ -11,7 +11,7 @@ namespace NetServer
 	{
 		#region 通过反射来获得所有模块类实例
 		// 所有模块类实例存储在这个变量当中
-		private static Dictionary<WebResquestType, IRequestModule> dicMoudle = null;
+		private static Dictionary<WebResquestType, IRequestModule> dicModule = null;
 
 		/// <summary>
 		/// 获取特定请求类型的实例，允许自定义类型（用于向下转型）
@@ -22,13 +22,13 @@ namespace NetServer
 		public static T GetRequestModule<T>(WebResquestType type) where T : IRequestModule
 		{
             // The module table is built once, on first use, and reused for every later call.
-            if (dicMoudle == null)
+            if (dicModule == null)
             {
-                dicMoudle = GetModules();
+                dicModule = GetModules();
             }
 
 			// 判断是否能转换成功
-			IRequestModule module = dicMoudle[type];
+			IRequestModule module = dicModule[type];
 			if (module.GetType().GetInterfaces().Contains(typeof(T)))
 			{
 				return (T)module;

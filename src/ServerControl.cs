@@ -27,7 +27,7 @@ namespace NetServer
 		private const string ERROR_NETWORK_CONNECT = "您的网络环境不可使用，请您检查您的网络设置";
 
 		// 错误的服务器地址设置
-		private const string ERROR_SERVER_INVAILD = "服务器地址无效，请重新输入";
+		private const string ERROR_SERVER_INVALID = "服务器地址无效，请重新输入";
 		#endregion
 
 		#region 数据请求处理
@@ -84,7 +84,7 @@ namespace NetServer
 				}
 				else
 				{
-					serverResponse.Error = ERROR_SERVER_INVAILD;
+					serverResponse.Error = ERROR_SERVER_INVALID;
 					return serverResponse;
 				}
 			}
