@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 
@@ -29,7 +28,7 @@ namespace NetServer.RequestModules
 
 		public async Task<ServerResponse> GetResponseAsync(ServerResponse response)
 		{
-			return await Task.Run<ServerResponse>(new Func<ServerResponse>(() => GetResult(response)));
+			return await Task.Run(() => GetResult(response));
 		}
 
 		private ServerResponse GetResult(ServerResponse serverResponse)
